@@ -37,8 +37,8 @@ namespace Nirvana
 
     public class Session : IDisposable
     {
-        private readonly String url;
-        private readonly CancellationTokenSource closed = new CancellationTokenSource();
+        internal readonly String url;
+        internal readonly CancellationTokenSource closed = new CancellationTokenSource();
 
         public Topics Topics { get; private set; }
 
@@ -50,7 +50,7 @@ namespace Nirvana
         // Opens the realm's channels to consumers.
         public void Initialize()
         {
-            Topics = new Topics(url, closed.Token);
+            Topics = new Topics(this);
         }
 
         // Closes the session; its consumers stop reading.
@@ -62,20 +62,18 @@ namespace Nirvana
 
     public class Topics
     {
-        private readonly String realm;
-        private readonly CancellationToken closed;
+        private readonly Session session;
 
-        public Topics(String realm, CancellationToken closed)
+        public Topics(Session session)
         {
-            this.realm = realm;
-            this.closed = closed;
+            this.session = session;
         }
 
         // Opens the channel's file so that other programs may still append to it.
         public IConsumer CreateConsumer(String channel, Object filter, int start, bool durable)
         {
-            FileStream file = new FileStream(Path.Combine(realm, channel), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            return new Consumer(new StreamReader(file), closed);
+            FileStream file = new FileStream(Path.Combine(session.url, channel), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            return new Consumer(new StreamReader(file), session.closed.Token);
         }
     }
 
