@@ -3,7 +3,6 @@ using Nirvana;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Linq;
-using System.Reflection.Emit;
 
 namespace GarnoNia.Nirvana.Samples
 {
