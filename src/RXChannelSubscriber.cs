@@ -34,10 +34,7 @@ namespace GarnoNia.Nirvana.Samples
                  */
         void start()
         {
-            String URL = url;
-            String channel = this.channel;
-
-            using (Session s = new Session(URL))
+            using (Session s = new Session(url))
             {
                 s.Initialize();
 
@@ -71,7 +68,7 @@ namespace GarnoNia.Nirvana.Samples
 
             // Requires two arguments, server address then channel name; with fewer, args indexing
             // throws IndexOutOfRangeException.
-            RXChannelSubscriber C = new RXChannelSubscriber(args[0],args[1]);
+            new RXChannelSubscriber(args[0],args[1]);
         }
     #endregion
 }
